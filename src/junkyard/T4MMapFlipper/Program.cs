@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 namespace T4MMapFlipper
 {
@@ -53,9 +54,9 @@ namespace T4MMapFlipper
                         try
                         {
                             string[] goal = map_settings.Attributes.GetNamedItem("G").Value.Split(',');
-                            double oldvalue = double.Parse(goal[0]);
+                            double oldvalue = double.Parse(goal[0], CultureInfo.InvariantCulture);
                             //first one is X
-                            goal[0] = (-oldvalue).ToString();
+                            goal[0] = (-oldvalue).ToString(CultureInfo.InvariantCulture);
                             map_settings.Attributes.GetNamedItem("G").Value = string.Join(",", goal);
                         }
                         catch (Exception)
@@ -77,18 +78,18 @@ namespace T4MMapFlipper
                         {
                             try
                             {
-                                double oldvalue = double.Parse(item.Attributes.GetNamedItem("X").Value);
-                                item.Attributes.GetNamedItem("X").Value = (800 - oldvalue).ToString();
+                                double oldvalue = double.Parse(item.Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture);
+                                item.Attributes.GetNamedItem("X").Value = (800 - oldvalue).ToString(CultureInfo.InvariantCulture);
                                 switch (item.Name)
                                 {
                                     case "S":
                                         String[] position = item.Attributes.GetNamedItem("P").Value.Split(',');
-                                        position[4] = (-double.Parse(position[4])).ToString();
+                                        position[4] = (-double.Parse(position[4], CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
                                         item.Attributes.GetNamedItem("P").Value = String.Join(",", position);
                                         break;
                                     case "O":
                                         position = item.Attributes.GetNamedItem("P").Value.Split(',');
-                                        position[0] = (-double.Parse(position[0])).ToString();
+                                        position[0] = (-double.Parse(position[0], CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture);
                                         item.Attributes.GetNamedItem("P").Value = string.Join(",", position);
                                         int orientation = Int32.Parse(item.Attributes.GetNamedItem("C").Value);
                                         switch (orientation)
