@@ -72,9 +72,9 @@ namespace T4MMapFlipper
 
                     List<XmlNodeList> lists = new List<XmlNodeList>() { spawns, data, objects };
 
-                    foreach (var _nodes in lists)
+                    foreach (var nodes in lists)
                     {
-                        foreach (XmlNode item in _nodes)
+                        foreach (XmlNode item in nodes)
                         {
                             try
                             {
